@@ -1,0 +1,41 @@
+using System;
+
+namespace ProcessDemo
+{
+    [Microsoft.VisualBasic.CompilerServices.StandardModuleAttribute]
+    internal sealed class ProcessDemo
+    {
+        [STAThread]
+        public static void Main()
+        {
+            string sProcessFilename, sExecutable;
+            {
+                // Element 0 is the program's own path, so exactly one user argument gives a length
+                // of 2.
+                var withBlock = Environment.GetCommandLineArgs();
+                sProcessFilename = withBlock[0];
+                if (withBlock.Length != 2)
+                    Console.WriteLine("Usage: " + sProcessFilename + " <executable>");
+                else
+                {
+                    sExecutable = withBlock[1];
+                    var oProcess = new System.Diagnostics.Process();
+                    {
+                        var withBlock1 = oProcess;
+                        withBlock1.StartInfo.FileName = sExecutable;
+                        withBlock1.Start();
+                        // WaitForInputIdle throws for a process without a message loop, such as a
+                        // console program.
+                        withBlock1.WaitForInputIdle();
+                        System.Threading.Thread.Sleep(1000);
+                        // CloseMainWindow only posts a close request and returns false when there
+                        // is no main window or it is disabled; a true result does not mean the
+                        // program has exited, so only the false case ends it by force.
+                        if (!withBlock1.CloseMainWindow())
+                            withBlock1.Kill();
+                    }
+                }
+            }
+        }
+    }
+}
