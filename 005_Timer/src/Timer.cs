@@ -16,5 +16,15 @@ namespace Timer
             // Runs on every tick; no state, so repeated calls are harmless.
             Console.WriteLine("Hello World!");
         }
+
+        public static void Main()
+        {
+            // System.Timers.Timer raises Elapsed on a pool thread once a second until Enter.
+            System.Timers.Timer aTimer = new System.Timers.Timer(1000);
+            aTimer.Elapsed += OnTimer;
+            aTimer.Start();
+            Console.WriteLine("Press Enter to quit the sample.");
+            Console.ReadLine();
+        }
     }
 }

@@ -11,4 +11,12 @@ internal class App
     {
         System.Console.WriteLine("App object received the Click notification from the Button object.");
     }
+
+    public static void Main()
+    {
+        Button button = new Button();
+        App app = new App();
+        button.Click += new System.EventHandler(app.OnClick);
+        button.SimulateClick();
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 internal class App
 {
@@ -12,5 +13,14 @@ internal class App
     public static void CheckStatus(object state)
     {
         Console.WriteLine("Checking Status.");
+    }
+
+    public static void Main()
+    {
+        // The callback runs at once, then every two seconds until Enter.
+        Timer timer = new Timer(new TimerCallback(CheckStatus), null, 0, 2000);
+        Console.WriteLine("Press Enter to quit.");
+        Console.ReadLine();
+        timer.Dispose();
     }
 }

@@ -13,5 +13,14 @@ internal class App
         ((AutoResetEvent)state).Set();
     }
 
+    public static void Main()
+    {
+        AutoResetEvent asyncOpIsDone = new AutoResetEvent(false);
+        ThreadPool.QueueUserWorkItem(new WaitCallback(MyAsyncOperation), asyncOpIsDone);
+        Console.WriteLine("Main thread: Performing other operations.");
+        asyncOpIsDone.WaitOne();
+        Console.WriteLine("Main thread: Asynchronous operation has completed.");
+    }
+
 
 }

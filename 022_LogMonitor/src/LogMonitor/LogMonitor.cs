@@ -14,5 +14,14 @@ namespace LogMonitor
         {
             Console.WriteLine("Written: " + e.Entry.Message);
         }
+
+        public static void Main()
+        {
+            EventLog myLog = new EventLog("Application");
+            myLog.EntryWritten += OnEntryWritten;
+            myLog.EnableRaisingEvents = true;
+            Console.WriteLine("Press Enter to quit.");
+            Console.ReadLine();
+        }
     }
 }
