@@ -2,15 +2,21 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Security;
+using Microsoft.Win32;
 
 internal unsafe class Module {
 	/// <summary>
-	/// Unmanaged means the body is native code, and PreserveSig returns the int unchanged.
+	/// The SQL Server instances installed on this machine, as the registry lists them.
 	/// </summary>
-	[MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurityAttribute()]
-	public static extern int NumInstalledInstances();
-	[MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+	public static int NumInstalledInstances() => InstalledInstances().Length;
 	[SuppressUnmanagedCodeSecurityAttribute()]
-	public static unsafe extern int IsInstanceNameValid(System.SByte* p0);
+	public static unsafe int IsInstanceNameValid(System.SByte* p0) {
+		string name = new string(p0);
+		return Array.Exists(InstalledInstances(), i => string.Equals(i, name, StringComparison.OrdinalIgnoreCase)) ? 1 : 0;
+	}
+	static string[] InstalledInstances() {
+		using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server"))
+			return (key == null ? null : key.GetValue("InstalledInstances") as string[]) ?? new string[0];
+	}
 }

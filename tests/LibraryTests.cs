@@ -1,0 +1,65 @@
+using System;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Text;
+using Microsoft.Win32;
+using Xunit;
+
+public class LibraryTests
+{
+    [Fact]
+    public void TestClient016ShowsEachTitleChange()
+    {
+        var browser = new ExplorerLib.Explorer();
+        browser.TitleChange += TestClient.Test.OnTitleChange;
+        string output = RunningProgram.Capture(() => { browser.Navigate("http://localhost/a"); browser.Navigate("http://localhost/b"); });
+        Assert.Equal("Title changes to http://localhost/a" + Environment.NewLine + "Title changes to http://localhost/b" + Environment.NewLine, output);
+    }
+
+    static unsafe int IsValidName(string name)
+    {
+        fixed (byte* bytes = Encoding.ASCII.GetBytes(name + "\0"))
+            return new Samples.DBServer().IsValidName((sbyte*)bytes);
+    }
+
+    [Fact]
+    public void DBServer030CountsAndChecksTheInstalledInstances()
+    {
+        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server"))
+        {
+            key.SetValue("InstalledInstances", new[] { "NetSDK", "Other" }, RegistryValueKind.MultiString);
+            Assert.Equal(2, new Samples.DBServer().NumInstances());
+            Assert.Equal(1, IsValidName("netsdk"));
+            Assert.Equal(0, IsValidName("Unknown"));
+            key.DeleteValue("InstalledInstances");
+            Assert.Equal(0, new Samples.DBServer().NumInstances());
+            Assert.Equal(0, IsValidName("NetSDK"));
+        }
+    }
+
+    static T Remote<T>(string name)
+    {
+        if (ChannelServices.GetChannel("tcp") == null)
+            ChannelServices.RegisterChannel(new TcpChannel(8085), false);
+        RemotingConfiguration.RegisterWellKnownServiceType(typeof(T), name, WellKnownObjectMode.SingleCall);
+        var proxy = (T)Activator.GetObject(typeof(T), "tcp://localhost:8085/" + name);
+        Assert.True(RemotingServices.IsTransparentProxy(proxy));
+        return proxy;
+    }
+
+    [Fact]
+    public void HelloService004GreetsThroughARemotingProxy()
+    {
+        Assert.Equal("Hi there Ann, you are using .NET Remoting", Remote<Hello.HelloService>("HelloService").ReturnGreeting("Ann"));
+    }
+
+    [Fact]
+    public void HelloServer027WorksOnItsOwnCopyOfForwardMe()
+    {
+        var mine = new RemotingSamples.ForwardMe();
+        RemotingSamples.ForwardMe returned = Remote<RemotingSamples.HelloServer>("HelloServer").HelloMethod(mine);
+        Assert.Equal(7, returned.getValue());
+        Assert.Equal(1, mine.getValue());
+    }
+}
