@@ -256,11 +256,11 @@ namespace Samples
 				if (AdminUserID != null) 
 				{
 					commandArgs = @"-S (local)\NetSDK -U " + AdminUserID + " -P " + AdminPassword +
-							" -i " + setupDirectory + "\\" + sqlScript;
+							" -i " + Path.Combine(setupDirectory, sqlScript);
 				}
 				else 
 					commandArgs = @"-S (local)\NetSDK -E -i " + 
-						setupDirectory + "\\" + sqlScript;
+						Path.Combine(setupDirectory, sqlScript);
                 
                 ProcessStartInfo commandInfo = new ProcessStartInfo(sqlServerPath +
 						@"\osql.exe", commandArgs);

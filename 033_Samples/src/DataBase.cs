@@ -256,7 +256,7 @@ namespace Samples
 			{
 				// The short setup path keeps spaces out of the osql command line, which is not
 				// quoted.
-				string realSqlScript = QuickStart.ShortSetupDirectory + @"\" + sqlScript;
+				string realSqlScript = System.IO.Path.Combine(QuickStart.ShortSetupDirectory, sqlScript);
 				string SQLPath = string.Empty;
 
 				// A missing ClientSetup key or SQLPath value throws here, and is reported as a
