@@ -11,7 +11,7 @@ using Xunit;
 /// A part's program started as its own process (Mono runs the .exe), with what it prints collected
 /// and its standard input open; killed on Dispose if it still runs.
 /// </summary>
-sealed class RunningProgram : IDisposable
+public sealed class RunningProgram : IDisposable
 {
     readonly StringBuilder output = new StringBuilder();
     public readonly Process Process;

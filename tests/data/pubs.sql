@@ -1,0 +1,2 @@
+CREATE DATABASE pubs
+GO
