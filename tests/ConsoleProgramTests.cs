@@ -6,12 +6,14 @@ using Xunit;
 
 public class ConsoleProgramTests
 {
-    [Fact]
-    public void Timer005PrintsHelloWorldOnEachTickUntilEnter()
+    [Theory]
+    [InlineData("005_Timer.exe", "Hello World!")]
+    [InlineData("007_part.exe", "Checking Status.")]
+    public void TimersTickUntilEnter(string exe, string tick)
     {
-        using (var program = new RunningProgram("005_Timer.exe"))
+        using (var program = new RunningProgram(exe))
         {
-            Assert.True(program.WaitFor("Hello World!"), program.Output);
+            Assert.True(program.WaitFor(tick), program.Output);
             program.PressEnter();
             Assert.True(program.WaitForExit());
         }
@@ -22,17 +24,6 @@ public class ConsoleProgramTests
     {
         Assert.Equal("App object received the Click notification from the Button object." + Environment.NewLine,
             RunningProgram.Capture(App006::App.Main));
-    }
-
-    [Fact]
-    public void App007ChecksStatusOnTheTimerUntilEnter()
-    {
-        using (var program = new RunningProgram("007_part.exe"))
-        {
-            Assert.True(program.WaitFor("Checking Status."), program.Output);
-            program.PressEnter();
-            Assert.True(program.WaitForExit());
-        }
     }
 
     [Fact]
