@@ -70,9 +70,9 @@ public class SqlServerRunning : SqlInstall
     }
 
     /// <summary>Runs a stored procedure as sa, as the setup steps do.</summary>
-    public static void Procedure(string name, params string[] parameters)
+    public static void Procedure(string saPassword, string name, params string[] parameters)
     {
-        using (var connection = new SqlConnection("server=" + Server + ";uid=sa;pwd=;database=master"))
+        using (var connection = new SqlConnection("server=" + Server + ";uid=sa;pwd=" + saPassword + ";database=master"))
         using (var command = new SqlCommand(name, connection) { CommandType = CommandType.StoredProcedure })
         {
             for (int i = 0; i < parameters.Length; i += 2)
@@ -120,8 +120,11 @@ public class SqlServerTests : IClassFixture<SqlServerRunning>
         {
             Assert.True(SqlInstall.DataBase(older, "sa", password).DataBaseExists("master"));
             Assert.False(SqlInstall.DataBase(older, "sa", "wrong").DataBaseExists("master"));
+            // Its old password is no longer empty, so a second change is refused.
+            SqlInstall.DataBase(older, "sa", password).ChangeSAPassword("again");
+            Assert.False(SqlInstall.DataBase(older, "sa", "again").DataBaseExists("master"));
         }
-        finally { SqlServerRunning.Procedure("sp_password", "@old", password, "@new", "", "@loginame", "sa"); }
+        finally { SqlServerRunning.Procedure(password, "sp_password", "@old", password, "@new", "", "@loginame", "sa"); }
     }
 
     [Theory]
@@ -130,7 +133,7 @@ public class SqlServerTests : IClassFixture<SqlServerRunning>
     public void AddUserToDatabaseMakesTheUserItsOwner(bool older)
     {
         string login = "user" + Suffix(older), database = "db" + Suffix(older);
-        SqlServerRunning.Procedure("sp_addlogin", "@loginame", login, "@passwd", "x");
+        SqlServerRunning.Procedure("", "sp_addlogin", "@loginame", login, "@passwd", "x");
         File.WriteAllText(Path.Combine(sql.SetupDirectory, database + ".sql"), "CREATE DATABASE " + database + "\nGO\n");
         Assert.True(SqlInstall.DataBase(older).InstallDatabase(database + ".sql"));
         Assert.True(SqlInstall.DataBase(older).DataBaseExists(database.ToUpper()));
