@@ -26,12 +26,10 @@ namespace Microsoft.JScript
 
     public class GlobalScope : ScriptObject
     {
-        private readonly GlobalScope parent;
         internal readonly List<string> importedNamespaces = new List<string>();
 
         public GlobalScope(GlobalScope parent, VsaEngine engine) : base(engine)
         {
-            this.parent = parent;
         }
     }
 
