@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -158,9 +157,6 @@ public class SqlServerTests : IClassFixture<SqlServerRunning>
         finally { Registry.LocalMachine.CreateSubKey(SqlInstall.SqlKey + @"\80\Tools\ClientSetup").SetValue("SQLPath", Path.Combine(sql.Root, "sql")); }
     }
 
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-
     [Fact]
     public void AddQuickStartDataBasesCreatesTheListedDatabasesForItsLogin()
     {
@@ -172,8 +168,8 @@ public class SqlServerTests : IClassFixture<SqlServerRunning>
         {
             window.Show();
             Assert.True(Samples.QuickStart.AddQuickStartDataBases("sa", "", window));
-            Assert.Equal(60, Field<ProgressBar>(window, "progressMeter").Value);
-            Assert.Equal("Creating SQL Databases: Northwind", Field<Label>(window, "statusLabel").Text);
+            Assert.Equal(60, WindowsFormsTests.Field<ProgressBar>(window, "progressMeter").Value);
+            Assert.Equal("Creating SQL Databases: Northwind", WindowsFormsTests.Field<Label>(window, "statusLabel").Text);
         }
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>Windows Forms under Xvfb (the tests run under xvfb-run).</summary>
 public class WindowsFormsTests
 {
-    static T Field<T>(object owner, string name) =>
+    internal static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
     [Fact]
