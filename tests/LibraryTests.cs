@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -8,6 +10,37 @@ using Xunit;
 
 public class LibraryTests
 {
+    [Fact]
+    public void SharedComponent002GivesItsInformation()
+    {
+        Assert.Equal("Information only trusted callers should get.", SecuritySamples.SharedComponent.GetInfo());
+    }
+
+    [Fact]
+    public void HelloObj009GreetsTheWorldUntilANameIsSet()
+    {
+        var hello = new HelloWorld.HelloObj();
+        Assert.Equal("Hello World!", hello.SayHello());
+        hello.FirstName = "Ann";
+        Assert.Equal("Hello Ann!", hello.SayHello());
+    }
+
+    [Fact]
+    public void HowTo014IsSignedWithHowToSnk()
+    {
+        AssemblyName name = typeof(StrongName.Tester).Assembly.GetName();
+        var key = new StrongNameKeyPair(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "HowTo.snk")));
+        Assert.Equal(key.PublicKey, name.GetPublicKey());
+        Assert.NotEmpty(name.GetPublicKeyToken());
+    }
+
+    [Fact]
+    public void Test029ReturnsItsArrayThroughITest()
+    {
+        TestServer.ITest test = new TestServer.Test();
+        Assert.Equal(new[] { "one", "two", "three" }, test.GetArray());
+    }
+
     [Fact]
     public void TestClient016ShowsEachTitleChange()
     {
