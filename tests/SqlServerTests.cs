@@ -98,14 +98,15 @@ public class SqlServerTests : IClassFixture<SqlServerRunning>
     [InlineData(true)]
     public void AddUserToSqlServerAddsTheLoginOnce(bool older)
     {
-        string login = "login" + Suffix(older);
-        Assert.True(SqlInstall.DataBase(older).AddUserToSqlServer(login, "secret"));
-        Assert.True(sql.Process.WaitFor("Login added: " + login));
-        Assert.True(SqlInstall.DataBase(older, login, "secret").DataBaseExists("master"));
+        // Both longer than ten characters, so neither may be cut short.
+        string login = "samplelogin" + Suffix(older);
+        Assert.True(SqlInstall.DataBase(older).AddUserToSqlServer(login, "secretpassword"));
+        Assert.True(sql.Process.WaitFor("Login added: " + login + Environment.NewLine), sql.Process.Output);
+        Assert.True(SqlInstall.DataBase(older, login, "secretpassword").DataBaseExists("master"));
 
         string log = RunningProgram.Capture(() => Assert.True(SqlInstall.DataBase(older).AddUserToSqlServer(login, "other")));
         Assert.Contains("already exists", log);
-        Assert.False(SqlInstall.DataBase(older, "sa", "wrong").AddUserToSqlServer("login" + Suffix(older) + "x", "secret"));
+        Assert.False(SqlInstall.DataBase(older, "sa", "wrong").AddUserToSqlServer(login + "x", "secret"));
     }
 
     [Theory]
@@ -113,14 +114,14 @@ public class SqlServerTests : IClassFixture<SqlServerRunning>
     [InlineData(true)]
     public void ChangeSAPasswordSetsTheNewPassword(bool older)
     {
-        string password = "pw" + Suffix(older);
-        SqlInstall.DataBase(older).ChangeSAPassword(password);
+        string password = "sapassword" + Suffix(older);
+        Assert.True(SqlInstall.DataBase(older).ChangeSAPassword(password));
         try
         {
             Assert.True(SqlInstall.DataBase(older, "sa", password).DataBaseExists("master"));
             Assert.False(SqlInstall.DataBase(older, "sa", "wrong").DataBaseExists("master"));
-            // Its old password is no longer empty, so a second change is refused.
-            SqlInstall.DataBase(older, "sa", password).ChangeSAPassword("again");
+            // Its old password is no longer empty, so a second change is refused, and says so.
+            Assert.False(SqlInstall.DataBase(older, "sa", password).ChangeSAPassword("again"));
             Assert.False(SqlInstall.DataBase(older, "sa", "again").DataBaseExists("master"));
         }
         finally { SqlServerRunning.Procedure(password, "sp_password", "@old", password, "@new", "", "@loginame", "sa"); }

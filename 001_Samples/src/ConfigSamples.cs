@@ -77,10 +77,9 @@ namespace Samples
 
 				SqlCommand sqlCommand = new SqlCommand("sp_addlogin", sqlConnection); 
 				sqlCommand.CommandType = CommandType.StoredProcedure;
-				// Each parameter is sized to 10 characters, so longer logins or passwords must fit
-				// that size.
-				sqlCommand.Parameters.Add(new SqlParameter("@loginame", SqlDbType.NVarChar, 10));
-				sqlCommand.Parameters.Add(new SqlParameter("@passwd", SqlDbType.NVarChar, 10));
+				// Logins and passwords are sized as sysname (128 characters), so they are sent whole.
+				sqlCommand.Parameters.Add(new SqlParameter("@loginame", SqlDbType.NVarChar, 128));
+				sqlCommand.Parameters.Add(new SqlParameter("@passwd", SqlDbType.NVarChar, 128));
 				sqlCommand.Parameters.Add(new SqlParameter("@defdb", SqlDbType.NVarChar, 10));
 				sqlCommand.Parameters["@loginame"].Value = Login;
 				sqlCommand.Parameters["@passwd"].Value = Password;
@@ -110,8 +109,9 @@ namespace Samples
 			return success;
 		}
 
-		public void ChangeSAPassword(string Password)
+		public bool ChangeSAPassword(string Password)
 		{
+			bool success = true;
 			try
 			{
 				SqlConnection sqlConnection = new SqlConnection(ConnectionString + "master");
@@ -119,7 +119,7 @@ namespace Samples
 				SqlCommand sqlCommand = new SqlCommand("sp_password", sqlConnection); 
 				sqlCommand.CommandType = CommandType.StoredProcedure;
 				sqlCommand.Parameters.Add(new SqlParameter("@old", SqlDbType.NVarChar, 10));
-				sqlCommand.Parameters.Add(new SqlParameter("@new", SqlDbType.NVarChar, 10));
+				sqlCommand.Parameters.Add(new SqlParameter("@new", SqlDbType.NVarChar, 128));
 				sqlCommand.Parameters.Add(new SqlParameter("@loginame", SqlDbType.NVarChar, 10));
 				sqlCommand.Parameters["@old"].Value = "";
 				sqlCommand.Parameters["@new"].Value = Password;
@@ -134,7 +134,8 @@ namespace Samples
 				{ throw e; }
 				finally { if (sqlConnection.State != ConnectionState.Closed) sqlConnection.Close(); }
 			} 
-			catch { }
+			catch { success = false; }
+			return success;
 		}
 
 		public bool AddUserToDatabase(string login, string dbase) 
@@ -146,13 +147,13 @@ namespace Samples
 
 				SqlCommand sqlCommand = new SqlCommand("sp_grantdbaccess", sqlConnection); 
 				sqlCommand.CommandType = CommandType.StoredProcedure;
-				sqlCommand.Parameters.Add(new SqlParameter("@loginame", SqlDbType.NVarChar, 10));
+				sqlCommand.Parameters.Add(new SqlParameter("@loginame", SqlDbType.NVarChar, 128));
 				sqlCommand.Parameters["@loginame"].Value = login;
 
 				SqlCommand roleCommand = new SqlCommand("sp_addrolemember", sqlConnection); 
 				roleCommand.CommandType = CommandType.StoredProcedure;
 				roleCommand.Parameters.Add(new SqlParameter("@rolename", SqlDbType.NVarChar, 10));
-				roleCommand.Parameters.Add(new SqlParameter("@membername", SqlDbType.NVarChar, 10));
+				roleCommand.Parameters.Add(new SqlParameter("@membername", SqlDbType.NVarChar, 128));
 				roleCommand.Parameters["@rolename"].Value = "db_owner";
 				roleCommand.Parameters["@membername"].Value = login;
 
@@ -165,11 +166,14 @@ namespace Samples
 				}
 				catch(Exception e) 
 				{
-					// Error 15023 is logged as information and still counts as success. Because
-					// both calls share one try, the role grant is skipped when access was already
-					// granted.
+					// Error 15023 is logged as information, and the role grant that the shared try
+					// skipped is still made; success then rests on it.
 					if ((e  is SqlException && ((SqlException) e).Number == 15023))
+					{
 						Tools.Log("Database_User_Info", dbase, e);
+						try { roleCommand.ExecuteNonQuery(); }
+						catch { success = false; }
+					}
 					else 
 					{
 						Tools.Log("Database_User_Fail", dbase, e);
@@ -195,6 +199,7 @@ namespace Samples
 					Tools.Log("SQL_Detect_Fail_0");
 					return false;
 				}
+				rk.Close();
 				Tools.Log("SQL_Detect_Pass");
 				return true;
 			}
@@ -278,6 +283,7 @@ namespace Samples
 							"/" + sqlScriptProc.ExitCode);
 					success = false;
 				}
+				sqlScriptProc.Close();
 			}
 			catch(Exception e)
 			{
@@ -594,9 +600,9 @@ namespace Samples
 			}
 			catch(Exception e) 
 			{
-				// An exception here leaves success as it was, so a failure to read the list can
-				// still return true.
+				// A failure to read the list fails the whole step.
 				Tools.Log("IIS_VRoot_Create_Global_Fail", e);
+				success = false;
 			}
 			return success;
 		}
@@ -752,13 +758,13 @@ namespace Samples
 						if (!db.DataBaseExists(dbIterator.Current.GetAttribute("Name",
 								dbIterator.Current.NamespaceURI))) 
 						{
-							// A data file already present blocks the install, and the database
-							// counts as a failure.
+							// A data or log file already present blocks the install, and the
+							// database counts as a failure.
 							if (!File.Exists(Path.Combine(sqlDataPath, 
 									dbIterator.Current.GetAttribute("DefaultData",
 									dbIterator.Current.NamespaceURI))) &&
 									!File.Exists(Path.Combine(sqlDataPath,
-									dbIterator.Current.GetAttribute("DefaultData",
+									dbIterator.Current.GetAttribute("DefaultLog",
 									dbIterator.Current.NamespaceURI))))
 							{
 								success = db.InstallDatabase(
@@ -787,6 +793,7 @@ namespace Samples
 			catch(Exception e) 
 			{
 				Tools.Log("QS_Database_Global_Fail", e);
+				success = false;
 			}
 			return success;
 		}

@@ -1,3 +1,5 @@
+using System.Security.Permissions;
+
 namespace SecuritySamples
 {
     /// <summary>
@@ -5,6 +7,7 @@ namespace SecuritySamples
     /// </summary>
     public class SharedComponent
     {
+        [PermissionSet(SecurityAction.LinkDemand, Name = "FullTrust")]
         public static string GetInfo()
         {
             // Return information that only trusted callers 

@@ -14,8 +14,9 @@ public class ProcessDemo {
         p.StartInfo.FileName = exe;
         p.Start();
         // Throws if the process has no graphical interface or message loop, so console targets
-        // fail here.
-        p.WaitForInputIdle();
+        // skip the wait and are ended below.
+        try { p.WaitForInputIdle(); }
+        catch (InvalidOperationException) { }
         Thread.Sleep(1000);
         // CloseMainWindow returns false when there is no main window or its message loop is not
         // running; only then is Kill used.

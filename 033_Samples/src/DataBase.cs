@@ -63,10 +63,10 @@ namespace Samples
 				SqlConnection Cnn = new SqlConnection(ConnectionString +"master");
 				SqlCommand Cmd  = new SqlCommand("sp_addlogin",Cnn);
 				Cmd.CommandType = System.Data.CommandType.StoredProcedure;
-				// Every parameter is declared with size 10, so login names and passwords are sent
-				// with at most 10 characters.
-				Cmd.Parameters.Add(new SqlParameter("@loginame", System.Data.SqlDbType.NVarChar, 10));
-				Cmd.Parameters.Add(new SqlParameter("@passwd", System.Data.SqlDbType.NVarChar, 10));
+				// Login names and passwords are declared as sysname (128 characters), so they are
+				// sent whole.
+				Cmd.Parameters.Add(new SqlParameter("@loginame", System.Data.SqlDbType.NVarChar, 128));
+				Cmd.Parameters.Add(new SqlParameter("@passwd", System.Data.SqlDbType.NVarChar, 128));
 				Cmd.Parameters.Add(new SqlParameter("@defdb", System.Data.SqlDbType.NVarChar, 10));
 				Cmd.Parameters["@loginame"].Value = Login;
 				Cmd.Parameters["@passwd"].Value = Password;
@@ -100,10 +100,11 @@ namespace Samples
 		}
 		/// <summary>
 		/// Sets the sa password, passing an empty string as the old password. Any failure,
-		/// including a wrong old password, ends without a log entry or a signal to the caller.
+		/// including a wrong old password, ends without a log entry and returns false.
 		/// </summary>
-		public void ChangeSAPassword(string Password)
+		public bool ChangeSAPassword(string Password)
 		{
+			bool ok = true;
 			try
 			{
 				// Change the "SA" password.
@@ -111,7 +112,7 @@ namespace Samples
 				SqlCommand Cmd = new SqlCommand("sp_password", Cnn);
 				Cmd.CommandType = System.Data.CommandType.StoredProcedure;
 				Cmd.Parameters.Add(new SqlParameter("@old", System.Data.SqlDbType.NVarChar, 10));
-				Cmd.Parameters.Add(new SqlParameter("@new", System.Data.SqlDbType.NVarChar, 10));
+				Cmd.Parameters.Add(new SqlParameter("@new", System.Data.SqlDbType.NVarChar, 128));
 				Cmd.Parameters.Add(new SqlParameter("@loginame", System.Data.SqlDbType.NVarChar, 10));
 				Cmd.Parameters["@old"].Value = "";
 				Cmd.Parameters["@new"].Value = Password;
@@ -132,7 +133,8 @@ namespace Samples
 						Cnn.Close();
 				}
 			}
-			catch{}
+			catch{ok = false;}
+			return ok;
 		}
 		/// <summary>
 		/// Grants a login access to a database and makes it db_owner there. Returns true on success
@@ -148,13 +150,13 @@ namespace Samples
 			
 				SqlCommand Cmd  = new SqlCommand("sp_grantdbaccess",Cnn);
 				Cmd.CommandType = System.Data.CommandType.StoredProcedure;
-				Cmd.Parameters.Add(new SqlParameter("@loginame", System.Data.SqlDbType.NVarChar, 10));
+				Cmd.Parameters.Add(new SqlParameter("@loginame", System.Data.SqlDbType.NVarChar, 128));
 				Cmd.Parameters["@loginame"].Value = login;
 			
 				SqlCommand Cmd2  = new SqlCommand("sp_addrolemember",Cnn);
 				Cmd2.CommandType = System.Data.CommandType.StoredProcedure;
 				Cmd2.Parameters.Add(new SqlParameter("@rolename", System.Data.SqlDbType.NVarChar, 10));
-				Cmd2.Parameters.Add(new SqlParameter("@membername", System.Data.SqlDbType.NVarChar, 10));
+				Cmd2.Parameters.Add(new SqlParameter("@membername", System.Data.SqlDbType.NVarChar, 128));
 				Cmd2.Parameters["@rolename"].Value = "db_owner";
 				Cmd2.Parameters["@membername"].Value = login;
 			
@@ -169,10 +171,12 @@ namespace Samples
 				}
 				catch(Exception e)
 				{
-					// Error 15023 means the user already exists in this database. It is treated as
-					// success, and in that case the role membership step never runs.
+					// Error 15023 means the user already exists in this database. The role
+					// membership step is then still run, and success rests on it.
 					if((e is SqlException) && (((SqlException)e).Number == 15023)){
 						Tools.Log("User " + login + " already exists in database " + dbase + ".\n " + e.Message, QuickStart.SetupDirectory);
+						try{Cmd2.ExecuteNonQuery();}
+						catch{ok = false;}
 					}
 					else{
 						Tools.Log("Could not add user " + login + " to database " + dbase + ".\n" + e.Message, QuickStart.SetupDirectory);
@@ -287,6 +291,7 @@ namespace Samples
 					Tools.Log("Error executing script " + sqlScript + ". ExitCode returned was " + osqlProcess.ExitCode, QuickStart.SetupDirectory);	
 					ok = false;
 				}
+				osqlProcess.Close();
 			}
 			catch(System.Exception ex)
 			{

@@ -403,6 +403,7 @@ namespace WebIPSetting
 					{
 						MessageBox.Show("Could not get Active Directory object for\n" +
 							Path + "\nPlease confirm it is a valid URL on the local web server");
+						UpdateStatusBar();
 						return;
 					}
 

@@ -25,8 +25,14 @@ namespace ProcessDemo
                         withBlock1.StartInfo.FileName = sExecutable;
                         withBlock1.Start();
                         // WaitForInputIdle throws for a process without a message loop, such as a
-                        // console program.
-                        withBlock1.WaitForInputIdle();
+                        // console program, which then skips the wait and is ended below.
+                        try
+                        {
+                            withBlock1.WaitForInputIdle();
+                        }
+                        catch (InvalidOperationException)
+                        {
+                        }
                         System.Threading.Thread.Sleep(1000);
                         // CloseMainWindow only posts a close request and returns false when there
                         // is no main window or it is disabled; a true result does not mean the
