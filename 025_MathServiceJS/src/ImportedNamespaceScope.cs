@@ -4,13 +4,13 @@
 /// </summary>
 [System.Runtime.CompilerServices.CompilerGlobalScopeAttribute()]
 public class ImportedNamespaceScope : Microsoft.JScript.GlobalScope {
-    public ImportedNamespaceScope(Microsoft.JScript.GlobalScope AssemblyParent): base(AssemblyParent, ((Microsoft.JScript.ScriptObject) AssemblyParent).engine) {
+    public ImportedNamespaceScope(Microsoft.JScript.GlobalScope AssemblyParent): base(AssemblyParent, AssemblyParent.engine) {
     }
 
     public object ImportNamespaces() {
         // This scope must be the engine's current scope while importing so the names land here;
         // the pop afterwards restores the previous scope.
-        this.engine.PushScriptObject(((Microsoft.JScript.ScriptObject) (this)));
+        this.engine.PushScriptObject(this);
         Microsoft.JScript.Import.JScriptImport("System.Diagnostics", this.engine);
         Microsoft.JScript.Import.JScriptImport("System.Xml.Serialization", this.engine);
         Microsoft.JScript.Import.JScriptImport("System", this.engine);

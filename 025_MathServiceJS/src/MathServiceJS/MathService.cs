@@ -50,7 +50,7 @@ namespace MathServiceJS {
                         b});
             // The single return value comes back as results[0]; it goes through JScript number
             // conversion before narrowing to float, so a double reply loses precision.
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -67,7 +67,7 @@ namespace MathServiceJS {
             // Blocks until the reply arrives and rethrows any SOAP or transport failure from the
             // request.
             object[] results = this.EndInvoke(asyncResult);
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/Multiply", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
@@ -76,7 +76,7 @@ namespace MathServiceJS {
             object[] results = this.Invoke("Multiply", new object[] {
                         a,
                         b});
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -89,7 +89,7 @@ namespace MathServiceJS {
         [System.Diagnostics.DebuggerStepThroughAttribute()]
         public float EndMultiply(System.IAsyncResult asyncResult) {
             object[] results = this.EndInvoke(asyncResult);
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         /// <summary>
@@ -101,7 +101,7 @@ namespace MathServiceJS {
             object[] results = this.Invoke("Subtract", new object[] {
                         a,
                         b});
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -114,7 +114,7 @@ namespace MathServiceJS {
         [System.Diagnostics.DebuggerStepThroughAttribute()]
         public float EndSubtract(System.IAsyncResult asyncResult) {
             object[] results = this.EndInvoke(asyncResult);
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/Add", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
@@ -123,7 +123,7 @@ namespace MathServiceJS {
             object[] results = this.Invoke("Add", new object[] {
                         a,
                         b});
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -136,7 +136,7 @@ namespace MathServiceJS {
         [System.Diagnostics.DebuggerStepThroughAttribute()]
         public float EndAdd(System.IAsyncResult asyncResult) {
             object[] results = this.EndInvoke(asyncResult);
-            return ((float)(((float)(Microsoft.JScript.Convert.ToNumber(results[0])))));
+            return (float)Microsoft.JScript.Convert.ToNumber(results[0]);
         }
         
         /// <summary>
