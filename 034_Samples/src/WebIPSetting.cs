@@ -30,7 +30,7 @@ namespace Samples
 			
 			entry = Entry;
 			// get the IIS IPSecurity object
-			object entryObject	= (object)entry.Invoke("GetEx", new Object[] {"IPSecurity"});
+			object entryObject	= entry.Invoke("GetEx", new Object[] {"IPSecurity"});
 			// get the IUnknown for the IIS IPSecurity object
 			IntPtr IUnk	= Marshal.GetIUnknownForObject(entryObject);
 			// IIsIPSecurity CLSID {F3287520-BBA3-11D0-9BDC-00A0C922E703}
@@ -38,7 +38,7 @@ namespace Samples
 			// get the type for the IIsIPSecurity
 			iisIPSecurity	= Type.GetTypeFromCLSID( iisIPSec );
 			// recast the IIS IPSecurity object using the new type
-			ipSecurity			= (object)Marshal.GetTypedObjectForIUnknown(
+			ipSecurity			= Marshal.GetTypedObjectForIUnknown(
 				IUnk, iisIPSecurity );
 		}
 			
@@ -62,7 +62,7 @@ namespace Samples
 			{
 				// The value comes back late-bound as an object, so it is turned back into a bool
 				// through its string form, "True" or "False".
-				object grantByDefault = (object) iisIPSecurity.InvokeMember(
+				object grantByDefault = iisIPSecurity.InvokeMember(
 					"GrantByDefault", BindingFlags.GetProperty, null, ipSecurity, new object[0] );
 				
 				// since the return type is a boolean, object.ToString() internally casts
@@ -84,7 +84,7 @@ namespace Samples
 			get
 			{
 				// get a tab delimited array of granted IP addresses
-				object ips = (object) iisIPSecurity.InvokeMember(
+				object ips = iisIPSecurity.InvokeMember(
 					"IPGrant", BindingFlags.GetProperty, null, ipSecurity, new object[0] );
 				
 				// create an arraylist respresentation of the tab delmited array
@@ -112,10 +112,10 @@ namespace Samples
 		{
 			get
 			{
-				object IPDeny = (object) iisIPSecurity.InvokeMember(
+				object deniedIPs = iisIPSecurity.InvokeMember(
 					"IPDeny", BindingFlags.GetProperty, null, ipSecurity, new object[0] );
 				
-				ArrayList	newIPArray	= new ArrayList((ICollection)IPDeny);
+				ArrayList	newIPArray	= new ArrayList((ICollection)deniedIPs);
 				
 				return newIPArray;
 			}
@@ -126,8 +126,6 @@ namespace Samples
 				
 				iisIPSecurity.InvokeMember( "IPDeny", BindingFlags.SetProperty, null,
 					ipSecurity, new object[] { objArr } );
-
-				return;
 			}
 		}
 		
@@ -136,10 +134,10 @@ namespace Samples
 		{
 			get
 			{
-				object DomainGrant = iisIPSecurity.InvokeMember(
+				object grantedDomains = iisIPSecurity.InvokeMember(
 					"DomainGrant", BindingFlags.GetProperty, null, ipSecurity, new Object[0] );
 				
-				ArrayList	newIPArray	= new ArrayList((ICollection)DomainGrant);
+				ArrayList	newIPArray	= new ArrayList((ICollection)grantedDomains);
 				
 				return newIPArray;				
 			}
@@ -158,10 +156,10 @@ namespace Samples
 		{
 			get
 			{
-				object DomainDeny = (object) iisIPSecurity.InvokeMember(
+				object deniedDomains = iisIPSecurity.InvokeMember(
 					"DomainDeny", BindingFlags.GetProperty, null, ipSecurity, new object[0] );
 				
-				ArrayList	newIPArray	= new ArrayList((ICollection)DomainDeny);
+				ArrayList	newIPArray	= new ArrayList((ICollection)deniedDomains);
 				
 				return newIPArray;
 			}
