@@ -9,38 +9,33 @@ namespace ProcessDemo
         public static void Main()
         {
             string sProcessFilename, sExecutable;
+            // Element 0 is the program's own path, so exactly one user argument gives a length
+            // of 2.
+            var commandLineArgs = Environment.GetCommandLineArgs();
+            sProcessFilename = commandLineArgs[0];
+            if (commandLineArgs.Length != 2)
+                Console.WriteLine("Usage: " + sProcessFilename + " <executable>");
+            else
             {
-                // Element 0 is the program's own path, so exactly one user argument gives a length
-                // of 2.
-                var withBlock = Environment.GetCommandLineArgs();
-                sProcessFilename = withBlock[0];
-                if (withBlock.Length != 2)
-                    Console.WriteLine("Usage: " + sProcessFilename + " <executable>");
-                else
+                sExecutable = commandLineArgs[1];
+                var oProcess = new System.Diagnostics.Process();
+                oProcess.StartInfo.FileName = sExecutable;
+                oProcess.Start();
+                // WaitForInputIdle throws for a process without a message loop, such as a
+                // console program, which then skips the wait and is ended below.
+                try
                 {
-                    sExecutable = withBlock[1];
-                    var oProcess = new System.Diagnostics.Process();
-                    {
-                        var withBlock1 = oProcess;
-                        withBlock1.StartInfo.FileName = sExecutable;
-                        withBlock1.Start();
-                        // WaitForInputIdle throws for a process without a message loop, such as a
-                        // console program, which then skips the wait and is ended below.
-                        try
-                        {
-                            withBlock1.WaitForInputIdle();
-                        }
-                        catch (InvalidOperationException)
-                        {
-                        }
-                        System.Threading.Thread.Sleep(1000);
-                        // CloseMainWindow only posts a close request and returns false when there
-                        // is no main window or it is disabled; a true result does not mean the
-                        // program has exited, so only the false case ends it by force.
-                        if (!withBlock1.CloseMainWindow())
-                            withBlock1.Kill();
-                    }
+                    oProcess.WaitForInputIdle();
                 }
+                catch (InvalidOperationException)
+                {
+                }
+                System.Threading.Thread.Sleep(1000);
+                // CloseMainWindow only posts a close request and returns false when there
+                // is no main window or it is disabled; a true result does not mean the
+                // program has exited, so only the false case ends it by force.
+                if (!oProcess.CloseMainWindow())
+                    oProcess.Kill();
             }
         }
     }
