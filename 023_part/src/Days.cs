@@ -17,7 +17,7 @@ internal class Days
     public static void Main()
     {
         System.Console.WriteLine("Hours Per Day={0}, Minutes Per Hour={1}, Minutes Per Day={2}", hoursPerDay,
-            minutesPerHour, 60*24);
+            minutesPerHour, minutesPerHour * hoursPerDay);
         var d = new Days(5);
         System.Console.WriteLine("Number of minutes in 5 days={0}", d.minutesPerDays);
         System.Console.Write("Press Enter to close window...");

@@ -40,10 +40,9 @@ public class Customer
     {
         get 
         {
-            Customer cust = this;
             // Joins the two names with no separator, so "Nicolaus" and "Copernicus" give
             // "NicolausCopernicus".
-            return cust.FirstName + cust.LastName;
+            return FirstName + LastName;
         }
     }
 }
