@@ -190,10 +190,9 @@ namespace Samples
 		{
 			try
 			{
-				RegistryKey rk= null;
 				// Only the presence of the NetSDK setup key is checked, not whether the server
 				// runs.
-				rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK\Setup");
+				RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK\Setup");
 				if (rk == null) 
 				{
 					Tools.Log("SQL_Detect_Fail_0");
@@ -312,8 +311,7 @@ namespace Samples
 		public static Process SqlStart(string InstanceName) 
 		{
 			Process proc = null;
-			RegistryKey sqlKey = null;
-			sqlKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK\Setup");
+			RegistryKey sqlKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK\Setup");
 			if (sqlKey != null) 
 			{
 				string sqlServerPath = Path.Combine(sqlKey.GetValue("SQLPath").ToString(), "Binn");
@@ -374,9 +372,7 @@ namespace Samples
 		/// </summary>
 		public void SetInfo() 
 		{            
-			object[] args;
-			args = new object[] {"IPSecurity",ipSecurity};
-			entry.Invoke("Put",args);
+			entry.Invoke("Put",new object[] {"IPSecurity",ipSecurity});
 			entry.Invoke("SetInfo",new object[] {} );
 		}
 		
@@ -389,9 +385,7 @@ namespace Samples
 			}
 			set 
 			{
-				object[] args;
-				args = new object[] {value};
-				iisIPSecurity.InvokeMember("GrantByDefault", BindingFlags.SetProperty,null, ipSecurity, args);            
+				iisIPSecurity.InvokeMember("GrantByDefault", BindingFlags.SetProperty,null, ipSecurity, new object[] {value});            
 			}        
 		}
 		public ArrayList IPGrant 
@@ -468,14 +462,14 @@ namespace Samples
 			bool success = true;
 			try 
 			{
- 				using (RegistryKey o1 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework", true)) 
+ 				using (RegistryKey frameworkKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework", true)) 
 				{
-					using (RegistryKey o2 = o1.CreateSubKey("Switches")) 
+					using (RegistryKey switchesKey = frameworkKey.CreateSubKey("Switches")) 
 					{
-						o2.SetValue("ABooleanSwitch", 1, RegistryValueKind.DWord);
-						o2.SetValue("ATraceSwitch", 4, RegistryValueKind.DWord); 				
-						o2.SetValue("TraceMethods", 1, RegistryValueKind.DWord);						
-						o2.SetValue("Arithmetic", 4, RegistryValueKind.DWord);						
+						switchesKey.SetValue("ABooleanSwitch", 1, RegistryValueKind.DWord);
+						switchesKey.SetValue("ATraceSwitch", 4, RegistryValueKind.DWord); 				
+						switchesKey.SetValue("TraceMethods", 1, RegistryValueKind.DWord);						
+						switchesKey.SetValue("Arithmetic", 4, RegistryValueKind.DWord);						
 					}
 				}
 				Tools.Log("QS_Registry_Add_Pass");
@@ -493,11 +487,11 @@ namespace Samples
 			bool success = true;
 			try 
 			{
- 				using (RegistryKey o1 = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework", true)) 
+ 				using (RegistryKey frameworkKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework", true)) 
 				{
 					// DeleteSubKey throws when Switches is missing. That is logged, but this
 					// method still returns true.
-					o1.DeleteSubKey("Switches");
+					frameworkKey.DeleteSubKey("Switches");
 				} 
 				Tools.Log("QS_Registry_Remove_Pass");
 			}

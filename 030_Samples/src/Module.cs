@@ -11,8 +11,8 @@ internal unsafe class Module {
 	[SuppressUnmanagedCodeSecurityAttribute()]
 	public static int NumInstalledInstances() => InstalledInstances().Length;
 	[SuppressUnmanagedCodeSecurityAttribute()]
-	public static unsafe int IsInstanceNameValid(System.SByte* p0) {
-		string name = new string(p0);
+	public static unsafe int IsInstanceNameValid(System.SByte* instanceName) {
+		string name = new string(instanceName);
 		return Array.Exists(InstalledInstances(), i => string.Equals(i, name, StringComparison.OrdinalIgnoreCase)) ? 1 : 0;
 	}
 	static string[] InstalledInstances() {

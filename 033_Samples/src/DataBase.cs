@@ -201,8 +201,7 @@ namespace Samples
 		{
 			//Detect presence of NetSDK instance of SQL server			
 			try{
-				RegistryKey key =null;
-				key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK");
+				RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK");
 				if(key == null){
 					Tools.Log("Could not detect NetSDK instance of SQL server.  Databases will not be installed.", QuickStart.SetupDirectory);	
 					return false;
@@ -326,8 +325,7 @@ namespace Samples
 
 			Process sqlProcess=null;
 			// Start NetSDK SQL Server instance.
-			RegistryKey NetSDKSetup=null;
-			NetSDKSetup = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK\Setup");
+			RegistryKey NetSDKSetup = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\NetSDK\Setup");
 			
 			if(NetSDKSetup != null)
 			{
