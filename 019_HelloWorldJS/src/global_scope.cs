@@ -48,7 +48,6 @@ public class HelloObj : INeedEngine {
 
     void INeedEngine.SetEngine(VsaEngine engine) {
         this.scriptEngine = engine;
-        return;
     }
 
     static HelloObj() {
@@ -60,7 +59,6 @@ public class HelloObj : INeedEngine {
 	public HelloObj() {
 		this.FieldInit();
 		_firstName = null;
- return;
 	}
 
 	// Methods
