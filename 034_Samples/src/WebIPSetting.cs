@@ -49,9 +49,7 @@ namespace Samples
 		/// </summary>
 		public void SetInfo()
 		{
-			object[] params1 = new object[] {"IPSecurity", ipSecurity};
-				
-			entry.Invoke("Put", params1);
+			entry.Invoke("Put", new object[] {"IPSecurity", ipSecurity});
 			entry.Invoke("SetInfo", new object[0]);
 		}
 
@@ -71,10 +69,8 @@ namespace Samples
 			}
 			set
 			{
-				object[] pArr = new object[1] { value };
-				
 				iisIPSecurity.InvokeMember( "GrantByDefault", BindingFlags.SetProperty,
-					null, ipSecurity, pArr );
+					null, ipSecurity, new object[1] { value } );
 			}
 		}
 		
